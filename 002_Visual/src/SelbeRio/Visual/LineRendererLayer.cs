@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace SelbeRio.Visual
+{
+	/// <summary>
+	/// Runs in edit mode, so the layer is applied in the editor too.
+	/// </summary>
+	[RequireComponent(typeof(LineRenderer)), ExecuteInEditMode]
+	public class LineRendererLayer : MonoBehaviour
+	{
+		public string sortingLayer;
+
+		private Renderer getMeshRenderer()
+		{
+			return base.gameObject.GetComponent<Renderer>();
+		}
+
+		// Update is called once per frame
+		void Update()
+		{
+			// An empty name leaves the layer untouched; assignment happens only on a mismatch.
+			if (getMeshRenderer().sortingLayerName != sortingLayer && sortingLayer != "")
+			{
+				getMeshRenderer().sortingLayerName = sortingLayer;
+			}
+		}
+	}
+}
