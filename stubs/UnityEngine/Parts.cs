@@ -15,10 +15,19 @@ namespace UnityEngine
         public bool enabled { get { return rendererEnabled; } set { rendererEnabled = value; } }
         public string sortingLayerName { get { return layerName; } set { layerName = value; } }
 
+        bool materialOwned;
+
+        /// <summary>The first read after a set gives this renderer its own copy of the material set.</summary>
         public Material material
         {
-            get { return rendererMaterial ?? (rendererMaterial = new Material((Shader)null)); }
-            set { rendererMaterial = value; }
+            get
+            {
+                if (!materialOwned)
+                    rendererMaterial = rendererMaterial == null ? new Material((Shader)null) : new Material(rendererMaterial);
+                materialOwned = true;
+                return rendererMaterial;
+            }
+            set { rendererMaterial = value; materialOwned = false; }
         }
 
         /// <summary>A unit box at the transform, scaled by its world scale.</summary>
@@ -56,6 +65,12 @@ namespace UnityEngine
         public Shader shader { get; set; }
 
         public Material(Shader shader) { this.shader = shader; }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            floats = new Dictionary<string, float>(source.floats);
+        }
 
         public void SetFloat(string propertyName, float value) => floats[propertyName] = value;
         public float GetFloat(string propertyName) => floats.TryGetValue(propertyName, out float v) ? v : 0;

@@ -12,6 +12,7 @@ namespace SelbeRio.Visual
 		public static void makeFloatingText(string text, Vector3 position, Color c, string font)
 		{
 			GameObject texto = new GameObject("floatingT");
+			texto.transform.position = position;
 			TextMesh countdownText = texto.AddComponent<TextMesh>();
 			countdownText.color = c;
 			countdownText.font = Resources.Load(font, typeof(Font)) as Font;
