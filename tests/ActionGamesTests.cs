@@ -119,10 +119,15 @@ public class ActionGamesTests
             Assert.True(Scene.RunUntil(() => game.gameIsDead || game.canClick && game.cannonArrow.activeSelf && when(Angle())));
             return !game.gameIsDead;
         }
-        void Shoot(Func<float, bool> when)
+        void Shoot(Func<float, bool> when, bool twice = false)
         {
             Assert.True(Wait(when));
             Scene.Press(KeyCode.Space);
+            if (twice)
+            {
+                EngineHost.Run(0.2f);
+                Scene.Press(KeyCode.Space);
+            }
             Assert.True(Scene.RunUntil(() => game.cannonArrow.activeSelf || !letter.activeSelf, 3));
         }
 
@@ -137,7 +142,8 @@ public class ActionGamesTests
 
         Shoot(a => a > 58);
         Assert.Equal(new Vector3(0, -3), letter.transform.position);
-        Shoot(a => Math.Abs(a - Aim(0)) < 1);
+        // A second press while the letter flies is no second shot.
+        Shoot(a => Math.Abs(a - Aim(0)) < 1, true);
         Assert.Equal(2, Scene.LivesLeft(game.lifeHUD));
         Assert.Equal(0, game.points);
 

@@ -267,8 +267,19 @@ public class LevelGameTests
             }
             Tap(0, 2);
             Tap(Letter(At(0)), -3);
+            // The last pair bottom first, then question first; a click in the delay after it counts
+            // for nothing.
+            if (q == 1)
+            {
+                Tap(Letter(At(1)), -3);
+                Tap(1, 2);
+            }
+            else
+            {
+                Tap(1, 2);
+                Tap(Letter(At(1)), -3);
+            }
             Tap(Letter(At(1)), -3);
-            Tap(1, 2);
             Assert.True(Shows(At(0), 2) && Shows(At(1), 2));
             Points(30 * q, game, game.starAndPoints);
             EngineHost.Run(1.8f);

@@ -217,6 +217,11 @@ public class PuzzleGamesTests
                 Click(g.okButton);
                 Assert.Equal(1, LivesLeft(g.lifeHUD));
                 Assert.Equal("", Shown(g));
+                // A digit typed and taken back leaves OK shut.
+                Click(g.numberButtons[4]);
+                Click(g.backButton);
+                Click(g.okButton);
+                Assert.Equal(1, LivesLeft(g.lifeHUD));
             }
             foreach (int d in new[] { g.correctAnswers[k] / 10, g.correctAnswers[k] % 10 })
                 Click(g.numberButtons[d]);

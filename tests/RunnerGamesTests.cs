@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using SelbeRio.Sound;
 using SelbeRio.Visual;
 using UnityEngine;
@@ -82,7 +83,10 @@ public class RunnerGamesTests
         }
         Assert.Equal(new[] { 5, 2 }, new[] { g.points, Scene.LivesLeft(g.lifeHUD) });
         Assert.Equal(0.05f, g.starAndPoints.starFill.localScale.x, 3);
-        Assert.True(Scene.RunUntil(() => g.gameIsDead, 40));
+        // With the gun gone, forms stop short of it and fill every spawn point: spawning waits.
+        g.gun.transform.position = new Vector3(0, -60);
+        Task<bool> end = Task.Run(() => Scene.RunUntil(() => g.gameIsDead, 40));
+        Assert.True(end.Wait(20000) && end.Result);
         Assert.Equal(0, Scene.Score);
         Assert.Equal("cap1game1", Scene.ActiveScene);
     }

@@ -27,8 +27,10 @@ public class VisualTests
         Scene.New();
         ObjectSequenceNumberDisplay display = Scene.Obj("number").AddComponent<ObjectSequenceNumberDisplay>();
         display.numbers = Enumerable.Range(0, 4).Select(i => Scene.Sequence("digit" + i, display.gameObject)).ToArray();
-        display.currentNumber = 42;
         Scene.Play();
+        Assert.Equal("---0", Digits(display.numbers));
+        display.currentNumber = 42;
+        EngineHost.Frame();
         Assert.Equal("--42", Digits(display.numbers));
         display.currentNumber = 0;
         EngineHost.Frame();

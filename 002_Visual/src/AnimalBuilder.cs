@@ -264,6 +264,13 @@ public class AnimalBuilder : DetectiveGameBaseClass
                 if (statue.activeSelf)
                     statue.SetActive(false);
             }
+            // The animal is put back as it started, so it can be asked again after the randomizer
+            // reset: letters shown, word and parts hidden.
+            foreach (GameObject letter in animalTextParts[currentAnimal].elements)
+                letter.SetActive(true);
+            foreach (GameObject part in animalParts[currentAnimal].elements)
+                part.SetActive(false);
+            animalTexts[currentAnimal].SetActive(false);
             animals[currentAnimal].SetActive(false);
             putQ();
         }

@@ -75,7 +75,8 @@ public class FrogTextCorrecter : MonoBehaviour {
 							toAsk--;
 							if (currentQuestionSymbolCount <= 0) {
 								// The selected bottom symbol stays set until NextQuestion clears
-								// it after the delay.
+								// it after the delay; clicks wait for the next question.
+								canClick = false;
 								StartCoroutine(NextQuestion(clickedBottomQuestionSymbol));
 								return;
 							}
@@ -139,7 +140,9 @@ public class FrogTextCorrecter : MonoBehaviour {
 				currentQuestionSymbolCount--;
 							toAsk--;
 				if (currentQuestionSymbolCount <= 0) {
-					// The question symbol stays selected until NextQuestion clears it.
+					// The question symbol stays selected until NextQuestion clears it; clicks wait
+					// for the next question.
+					canClick = false;
 					StartCoroutine(NextQuestion(clickedQuestionSymbol));
 					return;
 				}

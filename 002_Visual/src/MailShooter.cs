@@ -390,6 +390,8 @@ public class MailShooter : DetectiveGameBaseClass
 
         if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Space))
         {
+            // One shot at a time; the wall, the mailbox or the bee lets the next one go.
+            canClick = false;
             sManager.Play(shootFXClip);
             // Killing the tween freezes the cannon at its current angle for aiming.
             DOTween.Kill(cannon.transform);

@@ -126,7 +126,8 @@ public class MathQuestions : DetectiveGameBaseClass
 
 		sManager.Play(clickFXClip);
 
-		canOKClick = true;
+		// OK stays open only while a digit is left on the display.
+		canOKClick = calcNrIndex > 1;
 
 		StartCoroutine(ClickEffect(target));
 

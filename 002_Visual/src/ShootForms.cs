@@ -151,8 +151,10 @@ public class ShootForms : DetectiveGameBaseClass
 	void SpawnForms()
 	{
 		int rndPos;
-		// Retries until a spawn point with no living form is found; this never ends if every point
-		// is taken.
+		// While every spawn point holds a living form, this spawn is skipped.
+		if (usedPositions.Count >= formSpawnPoints.Length)
+			return;
+		// Retries until a spawn point with no living form is found.
 		do
 		{
 			if (!rndFormSpawnPos.randomRule.hasNumbersLeft())

@@ -19,8 +19,8 @@ namespace SelbeRio.Visual
         /// </summary>
         virtual public void setNumber(int number)
         {
-            // Skip redrawing a number that is already shown.
-            if (number == currentNumber && oldCurrentNumber == number)
+            // Skip redrawing a number that is already shown, unless a redraw is asked for.
+            if (number == currentNumber && oldCurrentNumber == number && !reDraw)
             {
                 return;
             }
@@ -65,7 +65,7 @@ namespace SelbeRio.Visual
             // All digits were zero: the last slot stays visible to show a single 0.
             if (!hidding)
             {
-                numbers[numbers.Length - 1].setCurrentChildIndex(0);
+                numbers[numbers.Length - 1].setCurrentChildIndex(0 - spritesStartFrom);
                 numbers[numbers.Length - 1].gameObject.SetActive(true);
             }
             oldCurrentNumber = number;
