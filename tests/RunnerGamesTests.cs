@@ -29,7 +29,7 @@ public class RunnerGamesTests
     }
 
     [Fact]
-    public void ShootFormsScoresTheFormsOfTheWordUntilTimeRunsOut()
+    public async Task ShootFormsScoresTheFormsOfTheWordUntilTimeRunsOut()
     {
         Scene.New();
         Scene.Root.transform.Find("camera").gameObject.AddComponent<EDUCam>();
@@ -85,8 +85,7 @@ public class RunnerGamesTests
         Assert.Equal(0.05f, g.starAndPoints.starFill.localScale.x, 3);
         // With the gun gone, forms stop short of it and fill every spawn point: spawning waits.
         g.gun.transform.position = new Vector3(0, -60);
-        Task<bool> end = Task.Run(() => Scene.RunUntil(() => g.gameIsDead, 40));
-        Assert.True(end.Wait(20000) && end.Result);
+        Assert.True(await Task.Run(() => Scene.RunUntil(() => g.gameIsDead, 40)).WaitAsync(TimeSpan.FromSeconds(20)));
         Assert.Equal(0, Scene.Score);
         Assert.Equal("cap1game1", Scene.ActiveScene);
     }
