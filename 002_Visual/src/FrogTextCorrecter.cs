@@ -75,8 +75,7 @@ public class FrogTextCorrecter : MonoBehaviour {
 							toAsk--;
 							if (currentQuestionSymbolCount <= 0) {
 								// The selected bottom symbol stays set until NextQuestion clears
-								// it after the delay; clicks wait for the next question.
-								canClick = false;
+								// it after the delay.
 								StartCoroutine(NextQuestion(clickedBottomQuestionSymbol));
 								return;
 							}
@@ -140,9 +139,7 @@ public class FrogTextCorrecter : MonoBehaviour {
 				currentQuestionSymbolCount--;
 							toAsk--;
 				if (currentQuestionSymbolCount <= 0) {
-					// The question symbol stays selected until NextQuestion clears it; clicks wait
-					// for the next question.
-					canClick = false;
+					// The question symbol stays selected until NextQuestion clears it.
 					StartCoroutine(NextQuestion(clickedQuestionSymbol));
 					return;
 				}
@@ -186,6 +183,8 @@ public class FrogTextCorrecter : MonoBehaviour {
 	/// Waits two seconds so the effect and sound finish before the next question or the end.
 	/// </summary>
 	private IEnumerator NextQuestion(ObjectSequence questionSymbol) {
+		// No click counts during the wait; putQ lets them in again.
+		canClick = false;
 		yield return new WaitForSeconds(2f);
 		
 		if (toAsk <= 0)
