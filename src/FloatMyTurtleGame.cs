@@ -110,9 +110,9 @@ public class FloatMyTurtleGame : DetectiveGameBaseClass {
 			// decrease health
 			Debug.Log("bad take");
 			sManager.Play(badFXClip);
-			var player = lifeHUD.decreaseLifes();
+			var lifes = lifeHUD.decreaseLifes();
 
-			if (player == 0) {
+			if (lifes == 0) {
 				Debug.Log("END GAME BAD");
 				die();
 				return;

@@ -82,9 +82,9 @@ public class FrogTextCorrecter : MonoBehaviour {
 						} else {
 				Debug.Log("BAD CLICK");
 				mainScript.sManager.Play(mainScript.badFXClip);
-				var player = mainScript.lifeHUD.decreaseLifes();
+				var lifes = mainScript.lifeHUD.decreaseLifes();
 				// Zero lives left ends the game before the selection is reset.
-				if (player == 0) {
+				if (lifes == 0) {
 					Debug.Log("END GAME BAD");
 					mainScript.die();
 					return;
@@ -147,8 +147,8 @@ public class FrogTextCorrecter : MonoBehaviour {
 			else {
 				Debug.Log("BAD CLICK");
 				mainScript.sManager.Play(mainScript.badFXClip);
-				var player = mainScript.lifeHUD.decreaseLifes();
-				if (player == 0) {
+				var lifes = mainScript.lifeHUD.decreaseLifes();
+				if (lifes == 0) {
 					Debug.Log("END GAME BAD");
 					mainScript.die();
 					return;

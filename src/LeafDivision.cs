@@ -95,8 +95,8 @@ public class LeafDivision : DetectiveGameBaseClass {
                 Debug.Log("bad click!");
                 sManager.Play(badFXClip);
                 
-                var player = lifeHUD.decreaseLifes();
-                if (player == 0) {
+                var lifes = lifeHUD.decreaseLifes();
+                if (lifes == 0) {
                     Debug.Log("END GAME BAD");
                     die();
                     return;

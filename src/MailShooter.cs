@@ -271,16 +271,16 @@ public class MailShooter : DetectiveGameBaseClass
         }
 
         int randInd = UnityEngine.Random.Range(0, freeBoxIndices.Count);
-        int num1 = (int)mailBoxNumbers[freeBoxIndices[randInd]].transform.GetChild(0).gameObject.GetComponent<ObjectSequence>().CurrentChildIndex;
-        int num2 = (int)mailBoxNumbers[freeBoxIndices[randInd]].transform.GetChild(1).gameObject.GetComponent<ObjectSequence>().CurrentChildIndex;
-        int num3 = (int)mailBoxNumbers[freeBoxIndices[randInd]].transform.GetChild(2).gameObject.GetComponent<ObjectSequence>().CurrentChildIndex;
+        int hundreds = (int)mailBoxNumbers[freeBoxIndices[randInd]].transform.GetChild(0).gameObject.GetComponent<ObjectSequence>().CurrentChildIndex;
+        int tens = (int)mailBoxNumbers[freeBoxIndices[randInd]].transform.GetChild(1).gameObject.GetComponent<ObjectSequence>().CurrentChildIndex;
+        int units = (int)mailBoxNumbers[freeBoxIndices[randInd]].transform.GetChild(2).gameObject.GetComponent<ObjectSequence>().CurrentChildIndex;
 
-        cannonNumbers[0].setCurrentChildIndex(num1);
-        cannonNumbers[1].setCurrentChildIndex(num2);
-        cannonNumbers[2].setCurrentChildIndex(num3);
+        cannonNumbers[0].setCurrentChildIndex(hundreds);
+        cannonNumbers[1].setCurrentChildIndex(tens);
+        cannonNumbers[2].setCurrentChildIndex(units);
 
         // Rebuilds the number from its digits, 4, 5 and 7 giving 457.
-        numberToHit = num1 * 100 + num2 * 10 + num3;
+        numberToHit = hundreds * 100 + tens * 10 + units;
 
         if (UnityEngine.Random.value > 0.5f)
             MoveCannonLeft();

@@ -42,10 +42,10 @@ public class MiniGame : MonoBehaviour
     public void Start()
     {
         // Scores are fetched by 1-based chapter number, which is why one is added to the index.
-        float[] cap1Scores = ScoreKeeper.getInstance().getScoresForCap((InterfacePlayList.ActionList.currentChapterIndex + 1), 3);
+        float[] capScores = ScoreKeeper.getInstance().getScoresForCap((InterfacePlayList.ActionList.currentChapterIndex + 1), 3);
         UnlockedClues = new bool[3];
-        for (int i = 0; i < cap1Scores.Length; i++)
-            UnlockedClues[i] = cap1Scores[i] >= 100f;
+        for (int i = 0; i < capScores.Length; i++)
+            UnlockedClues[i] = capScores[i] >= 100f;
 
 
         sManager = SoundManager.getInstance();

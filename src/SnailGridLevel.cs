@@ -69,8 +69,8 @@ public class SnailGridLevel : MonoBehaviour
             }
         }
 
-        SnailGridCoord c1 = homePortal.GetComponent<SnailGridCoord>();
-        homePortal.transform.parent = grid[c1.x][c1.y].transform;
+        SnailGridCoord homeCoord = homePortal.GetComponent<SnailGridCoord>();
+        homePortal.transform.parent = grid[homeCoord.x][homeCoord.y].transform;
         homePortal.transform.localPosition = Vector3.zero;
         
         initialXCoord = snailCoord.x;

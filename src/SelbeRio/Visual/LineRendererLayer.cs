@@ -10,7 +10,7 @@ namespace SelbeRio.Visual
 	{
 		public string sortingLayer;
 
-		private Renderer getMeshRenderer()
+		private Renderer getRenderer()
 		{
 			return base.gameObject.GetComponent<Renderer>();
 		}
@@ -19,9 +19,9 @@ namespace SelbeRio.Visual
 		void Update()
 		{
 			// An empty name leaves the layer untouched; assignment happens only on a mismatch.
-			if (getMeshRenderer().sortingLayerName != sortingLayer && sortingLayer != "")
+			if (getRenderer().sortingLayerName != sortingLayer && sortingLayer != "")
 			{
-				getMeshRenderer().sortingLayerName = sortingLayer;
+				getRenderer().sortingLayerName = sortingLayer;
 			}
 		}
 	}

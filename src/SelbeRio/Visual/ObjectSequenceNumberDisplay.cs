@@ -47,23 +47,23 @@ namespace SelbeRio.Visual
             }
 
             // Becomes true at the first nonzero digit; only zeros before it are hidden.
-            var hidding = false;
+            var digitShown = false;
             for (int i = 0; i < numbers.Length; i++)
             {
-                int _tempInt = int.Parse(str[i].ToString());
-                if (_tempInt == 0 && !hidding && AutoHideZero)
+                int digit = int.Parse(str[i].ToString());
+                if (digit == 0 && !digitShown && AutoHideZero)
                 {
                     numbers[i].gameObject.SetActive(false);
                 }
                 else
                 {
-                    hidding = true;
+                    digitShown = true;
                 }
                 // The digit value is shifted by spritesStartFrom to get the child index.
-                numbers[i].setCurrentChildIndex(_tempInt - spritesStartFrom);
+                numbers[i].setCurrentChildIndex(digit - spritesStartFrom);
             }
             // All digits were zero: the last slot stays visible to show a single 0.
-            if (!hidding)
+            if (!digitShown)
             {
                 numbers[numbers.Length - 1].setCurrentChildIndex(0 - spritesStartFrom);
                 numbers[numbers.Length - 1].gameObject.SetActive(true);

@@ -7,7 +7,7 @@ namespace SelbeRio.Visual
 	{
 		public string sortingLayer;
 
-		private Renderer getMeshRenderer()
+		private Renderer getRenderer()
 		{
 			return base.gameObject.GetComponent<Renderer>();
 		}
@@ -16,9 +16,9 @@ namespace SelbeRio.Visual
 		void Update()
 		{
 			// Works with any Renderer; an empty name leaves its sorting layer as is.
-			if (getMeshRenderer().sortingLayerName != sortingLayer && sortingLayer != "")
+			if (getRenderer().sortingLayerName != sortingLayer && sortingLayer != "")
 			{
-				getMeshRenderer().sortingLayerName = sortingLayer;
+				getRenderer().sortingLayerName = sortingLayer;
 			}
 		}
 	}
