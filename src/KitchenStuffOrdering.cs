@@ -26,7 +26,7 @@ public class KitchenStuffOrdering : DetectiveGameBaseClass
     public int pointsToGive = 10;
     TimeCalculator timeCalc = new TimeCalculator(1.0f, 0.05f);
 
-    private Randomizer rndBootle, rndBottleType;
+    private Randomizer rndBottle, rndBottleType;
     private int currentBottle;
     private GameObject[] instantiatedBottles;
     private GameObject clickedBottle;
@@ -54,7 +54,7 @@ public class KitchenStuffOrdering : DetectiveGameBaseClass
         sManager.Play(bgClip).loop = true;
 
         // Randomizer values start at 1, hence the minus one when indexing prefabs.
-        rndBootle = new Randomizer(1, bottlePrefabs.Length);
+        rndBottle = new Randomizer(1, bottlePrefabs.Length);
 
         okButton.GetOrAddComponent<MouseEventSystem>().MouseEvent += OkButtonClicked;
 
@@ -124,7 +124,7 @@ public class KitchenStuffOrdering : DetectiveGameBaseClass
     private void GoodEffectDone(ParticleSystemEvent target)
     {
         // The game ends once every bottle prefab has been used.
-        if (!rndBootle.randomRule.hasNumbersLeft())
+        if (!rndBottle.randomRule.hasNumbersLeft())
         {
             Debug.Log("END GAME GOOD");
             die();
@@ -148,7 +148,7 @@ public class KitchenStuffOrdering : DetectiveGameBaseClass
         clickedSprites = new GameObject[bottlePositions.Length];
 
         // One prefab kind per round; the bottles differ only in their variant child.
-        currentBottle = rndBootle.getRandom() - 1;
+        currentBottle = rndBottle.getRandom() - 1;
 
         for (int i = 0; i < instantiatedBottles.Length; ++i)
         {

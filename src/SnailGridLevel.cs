@@ -65,7 +65,7 @@ public class SnailGridLevel : MonoBehaviour
         {
             for (int j = 0; j < grid.cols; ++j)
             {
-                grid[i][j].GetOrAddComponent<MouseEventSystem>().MouseEvent += GridSqureClick;
+                grid[i][j].GetOrAddComponent<MouseEventSystem>().MouseEvent += GridSquareClick;
             }
         }
 
@@ -81,7 +81,7 @@ public class SnailGridLevel : MonoBehaviour
         Invoke("putQ", 1.02f);
     }
     
-    private void GridSqureClick(GameObject target, MouseEventType type)
+    private void GridSquareClick(GameObject target, MouseEventType type)
     {
         if (type != MouseEventType.DOWN || !canClick)
         {
@@ -426,7 +426,7 @@ public class SnailGridLevel : MonoBehaviour
         {
             for (int j = 0; j < grid.cols; ++j)
             {
-                grid[i][j].GetOrAddComponent<MouseEventSystem>().MouseEvent -= GridSqureClick;
+                grid[i][j].GetOrAddComponent<MouseEventSystem>().MouseEvent -= GridSquareClick;
             }
         }
     }

@@ -12,7 +12,7 @@ public class LabeledWord : MonoBehaviour {
 	public int pairIndex;
 }
 
-public class LabelNouseEvent : GenericMouseEvent<LabeledWord>{};
+public class LabelMouseEvent : GenericMouseEvent<LabeledWord>{};
 
 public class WordColorGame : DetectiveGameBaseClass {
 
@@ -67,8 +67,8 @@ public class WordColorGame : DetectiveGameBaseClass {
 			// One label per pair, picked at random, is pre-coloured; its uncoloured partner is
 			// what the player must colour.
 			ws[UnityEngine.Random.Range(0f,1f) < 0.5f ? 0 : 1].colorSprite.setCurrentChildIndex(rndColor.getRandom(false));
-			ws[0].gameObject.AddComponent<LabelNouseEvent>().MouseEvent += doLabelClick;
-			ws[1].gameObject.AddComponent<LabelNouseEvent>().MouseEvent += doLabelClick;
+			ws[0].gameObject.AddComponent<LabelMouseEvent>().MouseEvent += doLabelClick;
+			ws[1].gameObject.AddComponent<LabelMouseEvent>().MouseEvent += doLabelClick;
 			ws[0].pairIndex = nextWordIndex;
 			ws[1].pairIndex = nextWordIndex;
 		}

@@ -12,7 +12,7 @@ namespace SelbeRio.Visual
 
 		[SerializeField, Range(0, 1)]
 		private float _intensity = 1;
-		private float oldItensity = 1;
+		private float oldIntensity = 1;
 
 		private SpriteRenderer _renderer;
 
@@ -22,8 +22,8 @@ namespace SelbeRio.Visual
 			set
 			{
 				_intensity = value;
-				// Syncing oldItensity stops Update from reapplying the same value.
-				oldItensity = _intensity;
+				// Syncing oldIntensity stops Update from reapplying the same value.
+				oldIntensity = _intensity;
 				SetEffectIntensity(_intensity);
 			}
 		}
@@ -85,7 +85,7 @@ namespace SelbeRio.Visual
         private void Update()
         {
             // Catches inspector edits of _intensity, which bypass the setter.
-            if(oldItensity != _intensity)
+            if(oldIntensity != _intensity)
             {
                 Intensity = _intensity;
             }

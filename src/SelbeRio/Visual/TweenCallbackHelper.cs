@@ -8,7 +8,7 @@ namespace SelbeRio.Visual
 	public class TweenCallbackHelper : MonoBehaviour
 	{
 
-		public delegate void TweenCallbackDelegate<T>(T argumeny);
+		public delegate void TweenCallbackDelegate<T>(T argument);
 
 		public event TweenCallbackDelegate<GameObject> TweenEventGameObject;
 		public event TweenCallbackDelegate<string> TweenEventString;
