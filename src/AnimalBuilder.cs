@@ -170,7 +170,7 @@ public class AnimalBuilder : DetectiveGameBaseClass
             statues[currentStatue].SetActive(true);
             points += pointsToGiveForWords;
             Debug.Log("points: " + points);
-            starAndPoints.IncreasePoints(points, (float)pointsToGiveForWords / 100f);
+            starAndPoints.IncreasePoints(points, pointsToGiveForWords / 100f);
         }
         else
             canClick = true;
@@ -225,7 +225,7 @@ public class AnimalBuilder : DetectiveGameBaseClass
                     obj.ParticleSystemDone += new SelbeRio.Events.ParticleSystemEvent.ParticlySystemDoneDelegate(GoodEffectDone);
                     points += pointsToGiveForAnimals;
                     Debug.Log("points: " + points);
-                    starAndPoints.IncreasePoints(points, (float)pointsToGiveForAnimals / 100f);
+                    starAndPoints.IncreasePoints(points, pointsToGiveForAnimals / 100f);
                 }
                 else
                     canClickButtons = true;

@@ -70,7 +70,7 @@ public class BirdGame : DetectiveGameBaseClass
         points += pointsToGive;
         Debug.Log("points: " + points);
         // The second argument is the award scaled by 100, so 6 points gives 0.06.
-        starAndPoints.IncreasePoints(points, (float)pointsToGive / 100f);
+        starAndPoints.IncreasePoints(points, pointsToGive / 100f);
 
         Instantiate(goodEffectPrefab, other.transform.position, Quaternion.identity);
         // The collider that fires is a child of the seed, so the parent is destroyed to remove the

@@ -50,7 +50,7 @@ public class FloatMyTurtleGame : DetectiveGameBaseClass {
 
 		//----------------------
 
-		pointsPerAnswer = MinimumGoodPointsThreshold / Mathf.FloorToInt((float)toAsk * 0.8f);
+		pointsPerAnswer = MinimumGoodPointsThreshold / Mathf.FloorToInt(toAsk * 0.8f);
 
 		turtle.gameObject.AddComponent<ColliderEventSystem>().TriggerEntered += gotLetter;
 

@@ -12,7 +12,7 @@ namespace SelbeRio.Visual
 
 		private Renderer getRenderer()
 		{
-			return base.gameObject.GetComponent<Renderer>();
+			return gameObject.GetComponent<Renderer>();
 		}
 
 		// Update is called once per frame
